@@ -95,9 +95,7 @@ namespace Surface.SurfaceStylesUts
                 {
                     if (listSurfaceNames == null)
                         listSurfaceNames = new List<Container>();
-                    // The loop stops at Count - 1, so with three ids only the first two are read,
-                    // and with one id the list stays empty.
-                    for (int i = 0; i < surfaceIds.Count - 1; i++)
+                    for (int i = 0; i < surfaceIds.Count; i++)
                     {
                         // An object that is not a TinSurface gives null here, and the next line
                         // then throws, which the catch turns into a null result.
