@@ -12,16 +12,14 @@ public class SurfaceTests
         "30\tTinSurface\tName=Terrain\tStyleId=21", "31\tTinSurface\tName=Existing\tStyleId=21",
     };
 
-    /// <summary>Runs show(), which opens a modal dialog; once the dialog is up, act(form) runs on it.</summary>
+    /// <summary>Runs show(), which opens modal dialogs; once each dialog is up, act(form) runs on it.</summary>
     internal static void WithDialog(Action show, Action<Form> act)
     {
-        EventHandler idle = null;
-        idle = (s, e) =>
+        Form done = null;
+        EventHandler idle = (s, e) =>
         {
-            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-            if (form == null) return;
-            Application.Idle -= idle;
-            act(form);
+            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != done);
+            if (form != null) act(done = form);
         };
         Application.Idle += idle;
         try { show(); }
