@@ -53,7 +53,7 @@ namespace CivilTools  //Namespace_start
 		} //chkId
 	}//License
 	
-	class Commands
+	public class Commands
 	{
 		Form1 m_Form1;
 		public Form1 Form1

@@ -91,11 +91,6 @@ namespace Autodesk.AutoCAD.Publishing
     public class Placeholder { }
 }
 
-namespace Autodesk.AutoCAD.PlottingServices
-{
-    /// <summary>Empty: the plug-ins import this namespace and use none of it.</summary>
-    public class Placeholder { }
-}
 
 namespace Autodesk.Aec.DatabaseServices
 {

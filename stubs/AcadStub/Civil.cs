@@ -29,6 +29,7 @@ namespace Autodesk.Civil.ApplicationServices
         public ObjectIdCollection GetSurfaceIds() => new ObjectIdCollection(db.IdsOf<TinSurface>());
         public StylesRoot Styles => new StylesRoot(db);
         public CogoPointCollection CogoPoints => new CogoPointCollection(db);
+        public ObjectIdCollection GetPipeNetworkIds() => new ObjectIdCollection(db.IdsOf<Network>());
     }
 }
 
@@ -85,6 +86,40 @@ namespace Autodesk.Civil.DatabaseServices
         public ObjectId StyleId { get; set; }
         public string StyleName => StyleId.IsNull ? "" : ((StyleBase)StyleId.GetObject(OpenMode.ForRead)).Name;
         internal override string DxfName => "AECC_TIN_SURFACE";
+    }
+}
+
+namespace Autodesk.Civil.DatabaseServices
+{
+    /// <summary>A pipe network: its pipes and structures are the parts whose NetworkId names it.</summary>
+    public class Network : Entity
+    {
+        public string Name { get; set; }
+        public ObjectIdCollection GetPipeIds() => new ObjectIdCollection(Database.IdsOf<Pipe>().Where(id => ((Pipe)id.GetObject(OpenMode.ForRead)).NetworkId == ObjectId));
+        public ObjectIdCollection GetStructureIds() => new ObjectIdCollection(Database.IdsOf<Structure>().Where(id => ((Structure)id.GetObject(OpenMode.ForRead)).NetworkId == ObjectId));
+        internal override string DxfName => "AECC_PIPE_NETWORK";
+    }
+
+    public class Pipe : Entity
+    {
+        public string Name { get; set; }
+        public ObjectId NetworkId { get; set; }
+        public Point3d StartPoint { get; set; }
+        public Point3d EndPoint { get; set; }
+        public double InnerDiameterOrWidth { get; set; }
+        public double Length2D => new Point2d(StartPoint.X, StartPoint.Y).GetDistanceTo(new Point2d(EndPoint.X, EndPoint.Y));
+        public double Length3D => StartPoint.DistanceTo(EndPoint);
+        /// <summary>Rise over plan length, start to end.</summary>
+        public double Slope => (EndPoint.Z - StartPoint.Z) / Length2D;
+        internal override string DxfName => "AECC_PIPE";
+    }
+
+    public class Structure : Entity
+    {
+        public string Name { get; set; }
+        public ObjectId NetworkId { get; set; }
+        public Point3d Position { get; set; }
+        internal override string DxfName => "AECC_STRUCTURE";
     }
 }
 

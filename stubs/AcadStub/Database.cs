@@ -48,6 +48,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj;
         }
         public override string ToString() => "(" + Handle + ")";
+        public override bool Equals(object obj) => obj is ObjectId id && id.Database == Database && id.Handle == Handle;
+        public override int GetHashCode() => Handle.GetHashCode();
+        public static bool operator ==(ObjectId a, ObjectId b) => a.Equals(b);
+        public static bool operator !=(ObjectId a, ObjectId b) => !a.Equals(b);
     }
 
     public class ObjectIdCollection : IEnumerable<ObjectId>

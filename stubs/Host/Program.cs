@@ -51,11 +51,15 @@ namespace Host
             Type[] types = Assembly.LoadFrom(dll).GetExportedTypes();
             foreach (Type type in types.Where(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract))
                 Guard(() => ((IExtensionApplication)Instance(type)).Initialize());
+            int count = 0;
             foreach (Type type in types)
                 foreach (MethodInfo method in type.GetMethods())
                     foreach (CommandMethodAttribute attr in method.GetCustomAttributes<CommandMethodAttribute>())
+                    {
                         commands[attr.GlobalName] = method;
-            Console.WriteLine("Loaded " + Path.GetFileName(dll) + ": " + commands.Count + " commands in all");
+                        count++;
+                    }
+            Console.WriteLine("Loaded " + Path.GetFileName(dll) + ": " + count + " commands");
         }
 
         private static object Instance(Type type)
