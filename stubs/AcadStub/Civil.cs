@@ -95,15 +95,22 @@ namespace Autodesk.Civil.DatabaseServices
     public class Network : Entity
     {
         public string Name { get; set; }
-        public ObjectIdCollection GetPipeIds() => new ObjectIdCollection(Database.IdsOf<Pipe>().Where(id => ((Pipe)id.GetObject(OpenMode.ForRead)).NetworkId == ObjectId));
-        public ObjectIdCollection GetStructureIds() => new ObjectIdCollection(Database.IdsOf<Structure>().Where(id => ((Structure)id.GetObject(OpenMode.ForRead)).NetworkId == ObjectId));
+        public ObjectIdCollection GetPipeIds() => PartIds<Pipe>();
+        public ObjectIdCollection GetStructureIds() => PartIds<Structure>();
+        private ObjectIdCollection PartIds<T>() where T : Part =>
+            new ObjectIdCollection(Database.Objects.Values.OfType<T>().Where(p => p.NetworkId == ObjectId).Select(p => p.ObjectId));
         internal override string DxfName => "AECC_PIPE_NETWORK";
     }
 
-    public class Pipe : Entity
+    /// <summary>A pipe or structure of a pipe network.</summary>
+    public class Part : Entity
     {
         public string Name { get; set; }
         public ObjectId NetworkId { get; set; }
+    }
+
+    public class Pipe : Part
+    {
         public Point3d StartPoint { get; set; }
         public Point3d EndPoint { get; set; }
         public double InnerDiameterOrWidth { get; set; }
@@ -114,10 +121,8 @@ namespace Autodesk.Civil.DatabaseServices
         internal override string DxfName => "AECC_PIPE";
     }
 
-    public class Structure : Entity
+    public class Structure : Part
     {
-        public string Name { get; set; }
-        public ObjectId NetworkId { get; set; }
         public Point3d Position { get; set; }
         internal override string DxfName => "AECC_STRUCTURE";
     }
