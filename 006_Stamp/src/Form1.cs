@@ -36,13 +36,17 @@ namespace Stamp
         public void LoadFiles(string[] filenames)
         {
             grids = new List<Grid>();
+            List<string> tags = new List<string>();
             foreach (string filename in filenames)
             {
                 List<File> files = cBlock.GetBlockFromFile(filename);
                 if (files == null) continue;
                 foreach (File file in files)
                     foreach (Block block in file.LayoutBlocks)
+                    {
                         grids.Add(new Grid { Filename = file.Filename, Layout = file.Layout, Layoutname = file.Layout.LayoutName, Blockname = block.Blockname, Attribut = block.Attribute });
+                        tags.AddRange(cBlock.GetAttributeTags(block));
+                    }
             }
 
             dataGridView1_blocks.Rows.Clear();
@@ -51,7 +55,7 @@ namespace Stamp
             dataGridView1_blocks.Columns.Add("Layout", "Layout");
             dataGridView1_blocks.Columns.Add("Block", "Block");
             for (int i = 0; i < 3; i++) dataGridView1_blocks.Columns[i].ReadOnly = true;
-            foreach (string tag in grids.SelectMany(g => cBlock.GetAttributeTags(new Block { Attribute = g.Attribut })).Distinct())
+            foreach (string tag in tags.Distinct())
                 dataGridView1_blocks.Columns.Add(tag, tag);
 
             foreach (Grid grid in grids)
