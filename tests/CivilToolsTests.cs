@@ -42,15 +42,15 @@ public class CivilToolsTests
     {
         string path = Cad.Open(SurfaceTests.Drawing).Name;
         string[] styles = null;
-        SurfaceTests.WithDialog(() => Host(path, "ct"), form =>
+        Cad.WithDialog(() => Host(path, "ct"), form =>
         {
-            var list = SurfaceTests.Find<ListView>(form, "listView1_Surface");
+            var list = Cad.Find<ListView>(form, "listView1_Surface");
             Assert.Equal(new[] { "Existing", "Terrain" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
             list.Items[1].Selected = true;
-            SurfaceTests.Find<Button>(form, "button1_Freeze").PerformClick();
+            Cad.Find<Button>(form, "button1_Freeze").PerformClick();
             styles = list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
             list.Items[1].Selected = true;
-            SurfaceTests.Find<Button>(form, "button2_Thaw").PerformClick();
+            Cad.Find<Button>(form, "button2_Thaw").PerformClick();
             form.Close();
         });
         Assert.Equal(new[] { "Trianglar Punkter och gräns", "Visa inte - yta" }, styles);
@@ -61,10 +61,10 @@ public class CivilToolsTests
     public void FreezeAddsAFallbackStyleWhenItsStyleIsMissing()
     {
         var doc = Cad.Open("30\tTinSurface\tName=Terrain");
-        SurfaceTests.WithDialog(() => new CivilTools.Form1().ShowDialog(), form =>
+        Cad.WithDialog(() => new CivilTools.Form1().ShowDialog(), form =>
         {
-            SurfaceTests.Find<ListView>(form, "listView1_Surface").Items[0].Selected = true;
-            SurfaceTests.Find<Button>(form, "button1_Freeze").PerformClick();
+            Cad.Find<ListView>(form, "listView1_Surface").Items[0].Selected = true;
+            Cad.Find<Button>(form, "button1_Freeze").PerformClick();
             form.Close();
         });
         Assert.Equal("example style", doc.Entities<TinSurface>().Single().StyleName);

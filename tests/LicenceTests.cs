@@ -12,9 +12,9 @@ public class LicenceTests
     static void CloseRegistrationForm(Form form)
     {
         Assert.IsType<LoadISOreg.Form1>(form);
-        Assert.Equal(LoadISOreg.Computers.GetMacAddress(), SurfaceTests.Find<TextBox>(form, "textBox1_Mac").Text);
-        Assert.Equal(Environment.MachineName, SurfaceTests.Find<TextBox>(form, "textBox2_CompName").Text);
-        SurfaceTests.Find<Button>(form, "button1_close").PerformClick();
+        Assert.Equal(LoadISOreg.Computers.GetMacAddress(), Cad.Find<TextBox>(form, "textBox1_Mac").Text);
+        Assert.Equal(Environment.MachineName, Cad.Find<TextBox>(form, "textBox2_CompName").Text);
+        Cad.Find<Button>(form, "button1_close").PerformClick();
     }
 
     [Fact]
@@ -22,7 +22,7 @@ public class LicenceTests
     {
         string path = Cad.Open().Name;
         string output = null;
-        SurfaceTests.WithDialog(() => output = Cad.Run(() => Host.Program.Main(new[] { path, typeof(LoadISOreg.Program).Assembly.Location }), "IsoRun"),
+        Cad.WithDialog(() => output = Cad.Run(() => Host.Program.Main(new[] { path, typeof(LoadISOreg.Program).Assembly.Location }), "IsoRun"),
             CloseRegistrationForm);
         Assert.Equal(2, Regex.Matches(output, "Registration not success!").Count);
         Assert.Equal("0", Licence());
@@ -32,11 +32,11 @@ public class LicenceTests
     public void LoadRevokesTheLicenceWhetherOrNotTheKeyExists()
     {
         Registry.CurrentUser.DeleteSubKeyTree(@"Software\iso", false);
-        SurfaceTests.WithDialog(() => Assert.False(LoadISOreg.Program.Load()), CloseRegistrationForm);
+        Cad.WithDialog(() => Assert.False(LoadISOreg.Program.Load()), CloseRegistrationForm);
         Assert.Equal("0", Licence());
 
         Registry.CurrentUser.CreateSubKey(@"Software\iso").SetValue("license", "1");
-        SurfaceTests.WithDialog(() => Assert.False(LoadISOreg.Program.Load()), CloseRegistrationForm);
+        Cad.WithDialog(() => Assert.False(LoadISOreg.Program.Load()), CloseRegistrationForm);
         Assert.Equal("0", Licence());
     }
 }

@@ -21,7 +21,7 @@ public class StampTests
     {
         Cad.Open();
         int dialogs = 0;
-        SurfaceTests.WithDialog(() => new Stamp.cCommands().Start(), form =>
+        Cad.WithDialog(() => new Stamp.cCommands().Start(), form =>
         {
             dialogs++;
             Assert.IsType<LoadISOreg.Form1>(form);
@@ -36,13 +36,13 @@ public class StampTests
         string first = Drawing("AB"), second = Drawing("CD");
         var stamp = new Stamp.Form1();
         stamp.LoadFiles(new[] { first, "missing.dwg", second });
-        SurfaceTests.WithDialog(() => stamp.ShowDialog(), form =>
+        Cad.WithDialog(() => stamp.ShowDialog(), form =>
         {
-            var grid = SurfaceTests.Find<DataGridView>(form, "dataGridView1_blocks");
+            var grid = Cad.Find<DataGridView>(form, "dataGridView1_blocks");
             Assert.Equal(4, grid.Rows.Count);
             Assert.Equal(new object[] { first, "Layout2", "TITLE", "AB", "2" }, grid.Rows[1].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
             grid.Rows[1].Cells["DRAWN"].Value = "XY";
-            SurfaceTests.Find<Button>(form, "button2_update").PerformClick();
+            Cad.Find<Button>(form, "button2_update").PerformClick();
             form.Close();
         });
         string[] saved = File.ReadAllLines(first);
