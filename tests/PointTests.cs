@@ -25,6 +25,16 @@ public class PointTests
     }
 
     [Fact]
+    public void InterpolateFallsBeyondTheFirstPointAndNumbersPast32767()
+    {
+        var doc = Cad.Open(P1, P2.Replace("PointNumber=2", "PointNumber=40000"));
+        Cad.Run(() => new PointInterpolate.Commands().cmdCogoPointInterpolate(), "10", "11", "-5,0", "");
+        CogoPoint made = doc.Entities<CogoPoint>().Last();
+        Assert.Equal(9.5, made.Elevation, 6);
+        Assert.Equal("40001", made.PointName);
+    }
+
+    [Fact]
     public void InterpolateEndsOnACancelledPickAndAppliesStylesThatExist()
     {
         var doc = Cad.Open(P1, P2, "20\tPointStyle\tName=Ny markpunkt", "21\tLabelStyle\tName=Punkt- Höjd_höger");

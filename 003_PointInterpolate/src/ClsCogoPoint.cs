@@ -260,10 +260,8 @@ namespace PointInterpolate
                     // The description argument here is overwritten by RawDescription below.
                     ObjectId pId = icogoCol.Add(pt, "Interpol höjd", true);
                     CogoPoint cogoP3d = pId.GetObject(OpenMode.ForWrite) as CogoPoint;
-                    // The name reuses the number of the last point in the collection;
-                    // Convert.ToInt16 throws above 32767, which falls into the catch below and
-                    // commits nothing.
-                    int n = Convert.ToInt16(LastCogoPointNumber());
+                    // The name reuses the number of the last point in the collection.
+                    long n = Convert.ToInt64(LastCogoPointNumber());
                     cogoP3d.PointName = $"{n}";
                     cogoP3d.RawDescription = $"Interpol";
                     // Elevation is set explicitly to the interpolated Z.

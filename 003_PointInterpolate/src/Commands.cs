@@ -48,7 +48,7 @@ namespace PointInterpolate
 
             ed.WriteMessage("\nDistance: {0}m, DeltaH: {1}m, Slope: {2}%", distance, delthaH, 100*slope);
 
-            int cNum = Convert.ToInt16(clsCogoPoint.LastCogoPointNumber());//Last point number
+            long cNum = Convert.ToInt64(clsCogoPoint.LastCogoPointNumber());//Last point number
 
             Point3d pt= new Point3d(0, 0, 0);
             //Interactive mode
@@ -62,9 +62,10 @@ namespace PointInterpolate
                     return;
                 }
 
-                // Distance is measured from pt1 in plan, so points on the far side of pt1 also
-                // rise, since the distance is never negative.
+                // Distance is measured from pt1 in plan; it is negative on the side of pt1 away
+                // from pt2, so points there follow the grade the other way.
                 double distanceP01 =  Math.Round(clsCalculate.GetDistance(pt1, pt), 6); //Get distance between pt1 and pt.
+                if ((pt.X - pt1.X) * (pt2.X - pt1.X) + (pt.Y - pt1.Y) * (pt2.Y - pt1.Y) < 0) distanceP01 = -distanceP01;
                 double deltaH = Math.Round(clsCalculate.GetDelthaH(distanceP01, slope), 6);//Get height between pt1 and slope.
 
                 // Z follows the grade from pt1: 10 m from pt1 at slope 0.02 gives pt1.Z + 0.2.
