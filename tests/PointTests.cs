@@ -64,6 +64,15 @@ public class PointTests
     }
 
     [Fact]
+    public void MeasurePolylinePlacesLabelsBesideTheirPointsUnderAMovedUcs()
+    {
+        var doc = Cad.Open("10\tPolyline3d\tVertices=0,0,0;25,0,0");
+        doc.Editor.CurrentUserCoordinateSystem = new Autodesk.AutoCAD.Geometry.Matrix3d(new double[] { 1, 0, 0, 100, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
+        Cad.Run(() => new PointMeasurePolyline.Commands().cmdPointMeasurePolyline(), "10");
+        Assert.All(doc.Entities<CogoPoint>(), p => Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(p.Easting, 50, 0), p.LabelLocation));
+    }
+
+    [Fact]
     public void RotateTurnsTheChosenLabelsToThePickedDirection()
     {
         var doc = Cad.Open(P1, P2, "12\tCogoPoint\tPointNumber=3");

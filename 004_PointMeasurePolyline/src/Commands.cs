@@ -42,10 +42,10 @@ namespace PointMeasurePolyline
                     // The selection filter allows only 3D polylines, so this cast is expected to
                     // succeed.
                     var pl = y as Polyline3d;
-                    tr.Commit();
-                    // The polyline is used after Commit but while the transaction is still open;
-                    // 10.0 is the spacing between points along the polyline.
+                    // The polyline is used before Commit, while the transaction still holds it
+                    // open; 10.0 is the spacing between points along the polyline.
                     clsPolyline.MeasurePolylineCogoPoint(pl, 10.0d);
+                    tr.Commit();
                 }
             }
         }

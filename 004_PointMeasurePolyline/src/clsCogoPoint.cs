@@ -234,8 +234,8 @@ namespace PointMeasurePolyline
             // scans the styles many times.
             var labelStyleColl = CogoPointLabelStyle();
             var pointStyleColl = CogoPointStyle();
-            // The new name comes from the last point in the collection, not from the highest
-            // number. For example, if the last point is number 57, the new point is named 58.
+            // The new name comes from the highest point number in the collection. For example,
+            // if the highest point is number 57, the new point is named 58.
             Int32 lastCogoPointNumber = Convert.ToInt32(LastCogoPointNumber()) + 1;
 
             try
@@ -349,8 +349,8 @@ namespace PointMeasurePolyline
         }
 
         /// <summary>
-        /// Returns the PointNumber of the last entry in the COGO point collection, or 0 if the
-        /// drawing has no points or the lookup fails.
+        /// Returns the highest PointNumber in the COGO point collection, or 0 if the drawing has
+        /// no points or the lookup fails.
         /// </summary>
         public static uint LastCogoPointNumber()
         {
@@ -364,15 +364,12 @@ namespace PointMeasurePolyline
                 using (var tr = db.TransactionManager.StartTransaction())
                 {
                     var cogoPointCollection = CivilApplication.ActiveDocument.CogoPoints;
-                    // Count() and Last() are LINQ calls that walk the whole collection, so the
+                    // Count() and Max() are LINQ calls that walk the whole collection, so the
                     // cost grows with the number of points in the drawing.
                     var count = cogoPointCollection.Count();
                     if (count > 0)
                     {
-                        // The last id in the collection is not necessarily the highest point
-                        // number.
-                        var obj = tr.GetObject(cogoPointCollection.Last(), OpenMode.ForRead) as CogoPoint;
-                        uint cogoPointNumber = obj.PointNumber;
+                        uint cogoPointNumber = cogoPointCollection.Max(id => (tr.GetObject(id, OpenMode.ForRead) as CogoPoint).PointNumber);
                         return cogoPointNumber;
                     }
                     tr.Commit();

@@ -59,12 +59,12 @@ namespace PointMeasurePolyline
 
                         // Tick length scales with the drawing text size: 8 text heights out from
                         // the station.
-                        MidPoint =  (StartPoint + vectLinePerpVector * txtsize * 8.0d).TransformBy(ucs);
-                        MidPoint = (StartPoint + vectLinePerpVector * txtsize * 8.0d).TransformBy(ucs);
+                        MidPoint =  (StartPoint + vectLinePerpVector * txtsize * 8.0d);
+                        MidPoint = (StartPoint + vectLinePerpVector * txtsize * 8.0d);
 
                         // The label sits 5 text heights out, inside the tick, so it lands on the
                         // tick line short of its far end.
-                        EndPoint = (StartPoint + vectLinePerpVector * txtsize * 5.0d).TransformBy(ucs);
+                        EndPoint = (StartPoint + vectLinePerpVector * txtsize * 5.0d);
 
                         line = new Line(StartPoint, MidPoint);
                         btr.AppendEntity(line);
@@ -84,7 +84,7 @@ namespace PointMeasurePolyline
                         text.AlignmentPoint = EndPoint;
 
                         double rot = line.Angle + Math.PI;
-                        if (rot > Math.PI / 2 || rot < (Math.PI * 3.0 / 2.0))
+                        if (rot > Math.PI / 2 && rot < (Math.PI * 3.0 / 2.0))
                         {
                             rot = rot + Math.PI;
                         }
@@ -96,8 +96,9 @@ namespace PointMeasurePolyline
 
 
                 }
-                catch (Exception )
+                catch (Exception ex)
                 {
+                    ed.WriteMessage("\nCouldn´t mark stations: " + ex.Message);
                 }
                 // Commit runs even after a caught exception, so ticks and labels drawn before the
                 // failure are kept.
@@ -151,9 +152,9 @@ namespace PointMeasurePolyline
                         StartPoint = pline.GetPointAtDist(step * i);
                         vectLinePerpVector = pline.GetFirstDerivative(StartPoint).GetPerpendicularVector();
 
-                        MidPoint = (StartPoint + vectLinePerpVector * txtsize * 8.0d).TransformBy(ucs);
+                        MidPoint = (StartPoint + vectLinePerpVector * txtsize * 8.0d);
 
-                        EndPoint = (StartPoint + vectLinePerpVector * txtsize * 2.0d).TransformBy(ucs);
+                        EndPoint = (StartPoint + vectLinePerpVector * txtsize * 2.0d);
 
                         pntLine1 = new Point2d(MidPoint.X, MidPoint.Y);
                         pntLine2 = new Point2d(EndPoint.X, EndPoint.Y);
@@ -174,8 +175,9 @@ namespace PointMeasurePolyline
 
 
                 }
-                catch (Exception )
+                catch (Exception ex)
                 {
+                    ed.WriteMessage("\nCouldn´t create CogoPoints: " + ex.Message);
                 }
                 // Commit also runs after a caught exception, so points made before the failure
                 // stay in the drawing.
