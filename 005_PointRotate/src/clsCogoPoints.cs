@@ -58,8 +58,14 @@ namespace PointRotate
         public static void RotateCogoPoints(CogoPoint Cogo, double Angle)
         {
             // Sets the label's rotation only; the point's position and its other properties stay
-            // as they are.
-            Cogo.LabelRotation = Angle;
+            // as they are. The point was read in a transaction that has ended, so it is opened
+            // again for write in one of its own.
+            using (Transaction Trans = Cogo.Database.TransactionManager.StartTransaction())
+            {
+                CogoPoint CogoForWrite = Trans.GetObject(Cogo.ObjectId, OpenMode.ForWrite) as CogoPoint;
+                CogoForWrite.LabelRotation = Angle;
+                Trans.Commit();
+            }
         }
     }
 }
