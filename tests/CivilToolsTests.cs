@@ -58,16 +58,19 @@ public class CivilToolsTests
     }
 
     [Fact]
-    public void FreezeAddsAFallbackStyleWhenItsStyleIsMissing()
+    public void FreezeAddsAFallbackStyleWhenItsStyleIsMissingAndReusesIt()
     {
-        var doc = Cad.Open("30\tTinSurface\tName=Terrain");
+        var doc = Cad.Open("30\tTinSurface\tName=Terrain", "31\tTinSurface\tName=Existing");
         Cad.WithDialog(() => new CivilTools.Form1().ShowDialog(), form =>
         {
-            Cad.Find<ListView>(form, "listView1_Surface").Items[0].Selected = true;
-            Cad.Find<Button>(form, "button1_Freeze").PerformClick();
+            for (int i = 0; i < 2; i++)
+            {
+                Cad.Find<ListView>(form, "listView1_Surface").Items[i].Selected = true;
+                Cad.Find<Button>(form, "button1_Freeze").PerformClick();
+            }
             form.Close();
         });
-        Assert.Equal("example style", doc.Entities<TinSurface>().Single().StyleName);
+        Assert.All(doc.Entities<TinSurface>(), s => Assert.Equal("example style", s.StyleName));
     }
 
     [Fact]

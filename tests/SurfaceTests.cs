@@ -7,7 +7,7 @@ public class SurfaceTests
 {
     internal static readonly string[] Drawing =
     {
-        "20\tSurfaceStyle\tName=Visa inte - yta", "21\tSurfaceStyle\tName=Trianglar Punkter och gräns",
+        "20\tSurfaceStyle\tName=Visa inte - yta", "21\tSurfaceStyle\tName=Trianglar Punkter och gräns", "25\tGridSurface\tName=Grid\tStyleId=21",
         "30\tTinSurface\tName=Terrain\tStyleId=21", "31\tTinSurface\tName=Existing\tStyleId=21",
     };
 

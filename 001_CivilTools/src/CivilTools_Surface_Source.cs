@@ -17,9 +17,10 @@ namespace CivilTools
 	class Surface
 	{		
 		/// <summary>
-		/// Returns one Details per surface in the active drawing, ordered by name. A drawing with
-		/// no surfaces gives an empty list after a message. Exceptions are swallowed, so whatever
-		/// was collected before one occurred is still sorted and returned.
+		/// Returns one Details per TIN surface in the active drawing, ordered by name; other kinds
+		/// of surface are skipped. A drawing with no surfaces gives an empty list after a message.
+		/// An exception is reported, and whatever was collected before it is still sorted and
+		/// returned.
 		/// </summary>
 		public static List<Details> ReadTinSurface()
 		{
@@ -49,6 +50,7 @@ namespace CivilTools
 					foreach(ObjectId surfId in surfaces)
 					{
 						TinSurface tinSurface = surfId.GetObject(OpenMode.ForRead) as TinSurface;
+						if (tinSurface == null) continue;
 						
 						// Object keeps the opened surface after the transaction has ended.
 						names.Add(new Details
@@ -63,7 +65,7 @@ namespace CivilTools
 				}
 			}
 			catch ( System.Exception ex)
-			{}
+			{ ed.WriteMessage("\n" + ex.Message); }
 
 			// I Order to display Civil 3D surfaces by name
 	        var TinQ =
@@ -80,8 +82,8 @@ namespace CivilTools
 		
 		/// <summary>
 		/// Applies the style "Visa inte - yta" to every surface whose name equals TinSurfName
-		/// exactly, so several surfaces with the same name all change. If that style is missing, a
-		/// new style "example style" is added and used instead.
+		/// exactly, so several surfaces with the same name all change. If that style is missing,
+		/// the style "example style" is used instead, added first if the drawing lacks it.
 		/// </summary>
 		public static void SetSurfaceStyleFreeze( string TinSurfName )
 		{
@@ -103,6 +105,8 @@ namespace CivilTools
 				// be added even when the drawing has no surfaces.
 				if(cdoc.Styles.SurfaceStyles.Contains("Visa inte - yta")) 
 					styleId = cdoc.Styles.SurfaceStyles["Visa inte - yta"];
+					else if(cdoc.Styles.SurfaceStyles.Contains("example style"))
+					styleId = cdoc.Styles.SurfaceStyles["example style"];
 					else
 					styleId = cdoc.Styles.SurfaceStyles.Add("example style");
 								
@@ -116,11 +120,11 @@ namespace CivilTools
 				{
 					foreach(ObjectId surfId in surfaces)
 					{
-						// Every surface is opened for write, but only surfaces with a matching
+						// Every surface is opened for write, but only TIN surfaces with a matching
 						// name are changed.
 						TinSurface tinSurface = surfId.GetObject(OpenMode.ForWrite) as TinSurface;
 						
-						if (tinSurface.Name ==  TinSurfName )
+						if (tinSurface != null && tinSurface.Name ==  TinSurfName )
 						{
 							SurfaceStyle s = styleId.GetObject(OpenMode.ForWrite) as SurfaceStyle;
 							tinSurface.StyleId = styleId;
@@ -129,12 +133,12 @@ namespace CivilTools
 	
 					// Without this commit, disposing the transaction discards the style change. An
 					// exception inside the block also ends the transaction uncommitted, and the
-					// catch below swallows it.
+					// catch below reports it.
 					tr.Commit();
 				}
 			}
 			catch ( System.Exception ex)
-			{}
+			{ ed.WriteMessage("\n" + ex.Message); }
 		}
 		
 		/// <summary>
@@ -159,6 +163,8 @@ namespace CivilTools
 			
 				if(cdoc.Styles.SurfaceStyles.Contains("Trianglar Punkter och gräns")) 
 					styleId = cdoc.Styles.SurfaceStyles["Trianglar Punkter och gräns"];
+					else if(cdoc.Styles.SurfaceStyles.Contains("example style"))
+					styleId = cdoc.Styles.SurfaceStyles["example style"];
 					else
 					styleId = cdoc.Styles.SurfaceStyles.Add("example style");
 								
@@ -174,7 +180,7 @@ namespace CivilTools
 					{
 						TinSurface tinSurface = surfId.GetObject(OpenMode.ForWrite) as TinSurface;
 						
-						if (tinSurface.Name ==  TinSurfName )
+						if (tinSurface != null && tinSurface.Name ==  TinSurfName )
 						{
 							SurfaceStyle s = styleId.GetObject(OpenMode.ForWrite) as SurfaceStyle;
 							tinSurface.StyleId = styleId;
@@ -185,7 +191,7 @@ namespace CivilTools
 				}
 			}
 			catch ( System.Exception ex)
-			{}
+			{ ed.WriteMessage("\n" + ex.Message); }
 		}
 	} //Surface
 	

@@ -1,5 +1,5 @@
 // Stand-in for the civil-engineering layer of the CAD program (Autodesk.Civil.*): COGO points,
-// TIN surfaces and styles, kept in the drawing database of the stand-in.
+// surfaces (TIN and grid) and styles, kept in the drawing database of the stand-in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,7 +26,7 @@ namespace Autodesk.Civil.ApplicationServices
     {
         private readonly Database db;
         internal CivilDocument(Database db) { this.db = db; }
-        public ObjectIdCollection GetSurfaceIds() => new ObjectIdCollection(db.IdsOf<TinSurface>());
+        public ObjectIdCollection GetSurfaceIds() => new ObjectIdCollection(db.IdsOf<DatabaseServices.Surface>());
         public StylesRoot Styles => new StylesRoot(db);
         public CogoPointCollection CogoPoints => new CogoPointCollection(db);
         public ObjectIdCollection GetPipeNetworkIds() => new ObjectIdCollection(db.IdsOf<Network>());
@@ -80,12 +80,22 @@ namespace Autodesk.Civil.DatabaseServices
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class TinSurface : Entity
+    /// <summary>A surface of any kind: the drawing's surface ids list them all.</summary>
+    public class Surface : Entity
     {
         public string Name { get; set; }
         public ObjectId StyleId { get; set; }
         public string StyleName => StyleId.IsNull ? "" : ((StyleBase)StyleId.GetObject(OpenMode.ForRead)).Name;
+    }
+
+    public class TinSurface : Surface
+    {
         internal override string DxfName => "AECC_TIN_SURFACE";
+    }
+
+    public class GridSurface : Surface
+    {
+        internal override string DxfName => "AECC_GRID_SURFACE";
     }
 }
 
