@@ -25,6 +25,8 @@ namespace Surfacetools
                 case System.Windows.Forms.DialogResult.OK:
                     break;
             }
+            // A dialog shown modally is only hidden when it closes, so it is released here.
+            m_Form.Dispose();
         }
     }
 }

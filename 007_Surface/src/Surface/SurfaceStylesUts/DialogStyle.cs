@@ -79,10 +79,11 @@ namespace Surface.SurfaceStylesUts
                     Name = current
                 });
             }
+            // Surfaces and styles are matched by name only; without a selected style nothing
+            // changes.
+            if (this.comboBox1_Style.SelectedItem == null) return;
             for (int i = 0; i < list.Count; i++)
             {
-                // Surfaces and styles are matched by name only; a selected style is required,
-                // since SelectedItem is otherwise null.
                 SurfaceStylesUts.SetTinStyle(list[i].Name, this.comboBox1_Style.SelectedItem.ToString());
             }
         }

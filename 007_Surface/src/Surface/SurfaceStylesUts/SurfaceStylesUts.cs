@@ -97,9 +97,9 @@ namespace Surface.SurfaceStylesUts
                         listSurfaceNames = new List<Container>();
                     for (int i = 0; i < surfaceIds.Count; i++)
                     {
-                        // An object that is not a TinSurface gives null here, and the next line
-                        // then throws, which the catch turns into a null result.
+                        // An object that is not a TinSurface gives null here and is skipped.
                         TinSurface mySurface = surfaceIds[i].GetObject(OpenMode.ForRead) as TinSurface;
+                        if (mySurface == null) continue;
                         if (mySurface.Name != null)
                         {
                             listSurfaceNames.Add(new Container() { Name = mySurface.Name});
@@ -124,7 +124,7 @@ namespace Surface.SurfaceStylesUts
 
         /// <summary>
         /// Gives every TinSurface whose name equals SurfName the style StyleName, changing all
-        /// matches if names repeat.
+        /// matches if names repeat; returns true once the change is committed.
         /// </summary>
         public static bool SetTinStyle(string SurfName, string StyleName)
         {
@@ -151,7 +151,7 @@ namespace Surface.SurfaceStylesUts
                     {
                         TinSurface mySurface = o.GetObject(OpenMode.ForRead) as TinSurface;
 
-                        if (SurfName == mySurface.Name)
+                        if (mySurface != null && SurfName == mySurface.Name)
                         {
                             SurfaceStyle mySurfaceStyle = styleId.GetObject(OpenMode.ForWrite) as SurfaceStyle;
                             // The surface was opened for read, so it must be upgraded before
@@ -162,13 +162,15 @@ namespace Surface.SurfaceStylesUts
                     }
 
                     tr.Commit();
+                    return true;
                 }
             }
             catch (System.Exception)
             {
+                ed.WriteMessage("\nError in SetTinStyle!");
             }
 
-            // Returns false on every path, and failures inside the try block are silently ignored.
+            // Returns false when the drawing has no surfaces or the try block fails.
             return false;
         }
     }
