@@ -31,11 +31,16 @@ namespace Stamp
             catch (Exception ex)
             {
                 MessageBox.Show("\nUnable to open .dwg file : " + ex.StackTrace);
+                db.Dispose();
                 return false;
             }
 
+            // The side database is disposed and curDb restored on every exit, also when an edit
+            // or the save throws.
             Transaction tr = db.TransactionManager.StartTransaction();
+            using (db)
             using (tr)
+            try
             {
                 DBDictionary layoutDict = tr.GetObject(db.LayoutDictionaryId, OpenMode.ForRead) as DBDictionary;
                 foreach (DBDictionaryEntry item in layoutDict)
@@ -62,6 +67,10 @@ namespace Stamp
                 }
                 HostApplicationServices.WorkingDatabase = curDb;
                 return true;
+            }
+            finally
+            {
+                HostApplicationServices.WorkingDatabase = curDb;
             }
         }
 
@@ -135,6 +144,7 @@ namespace Stamp
             catch (Exception ex)
             {
                 doc.Editor.WriteMessage("\nUnable to open .dwg file : " + ex.StackTrace);
+                db.Dispose();
                 return null;
             }
 
@@ -192,10 +202,9 @@ namespace Stamp
                                         AttributeReference attRef = obj as AttributeReference;
                                         if (attRef != null)
                                         {
-                                            // Add throws on a repeated tag; the catch below then
-                                            // ends the whole scan and returns only the blocks
-                                            // collected so far.
-                                            atts.Add(attRef.Tag, attRef.TextString);
+                                            // A repeated tag keeps the value of its last
+                                            // attribute, so the scan goes on to the next blocks.
+                                            atts[attRef.Tag] = attRef.TextString;
 
                                         }
                                     }

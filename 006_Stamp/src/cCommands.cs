@@ -19,6 +19,8 @@ namespace Stamp
 
             // The dialog runs modally, so the command returns only once it closes.
             var outcome = _Form1.ShowDialog();
+            // A dialog shown modally is only hidden when it closes, so it is released here.
+            _Form1.Dispose();
             
         }
     }
