@@ -21,7 +21,6 @@ namespace PointMeasurePolyline
             {
                 try
                 {
-                    Matrix3d ucs = ed.CurrentUserCoordinateSystem;
                     if (pline != null)
                         ed.WriteMessage("\n{0},{1}", pline.StartPoint.X, pline.StartPoint.Y);
 
@@ -117,7 +116,6 @@ namespace PointMeasurePolyline
             {
                 try
                 {
-                    Matrix3d ucs = ed.CurrentUserCoordinateSystem;
                     if (pline != null)
                         ed.WriteMessage("\n{0},{1}", pline.StartPoint.X, pline.StartPoint.Y);
 

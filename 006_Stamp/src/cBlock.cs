@@ -65,7 +65,6 @@ namespace Stamp
                         db.SaveAs(filename, DwgVersion.AC1027);
                     }
                 }
-                HostApplicationServices.WorkingDatabase = curDb;
                 return true;
             }
             finally
