@@ -38,10 +38,9 @@ namespace PointMeasurePolyline
                 ObjectId polyId = polyLines[i];
                 using (Transaction tr = db.TransactionManager.StartTransaction())
                 {
-                    var y = tr.GetObject(polyId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity;
                     // The selection filter allows only 3D polylines, so this cast is expected to
                     // succeed.
-                    var pl = y as Polyline3d;
+                    var pl = tr.GetObject(polyId, OpenMode.ForRead) as Polyline3d;
                     // The polyline is used before Commit, while the transaction still holds it
                     // open; 10.0 is the spacing between points along the polyline.
                     clsPolyline.MeasurePolylineCogoPoint(pl, 10.0d);

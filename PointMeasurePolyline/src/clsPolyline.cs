@@ -58,7 +58,6 @@ namespace PointMeasurePolyline
 
                         // Tick length scales with the drawing text size: 8 text heights out from
                         // the station.
-                        MidPoint =  (StartPoint + vectLinePerpVector * txtsize * 8.0d);
                         MidPoint = (StartPoint + vectLinePerpVector * txtsize * 8.0d);
 
                         // The label sits 5 text heights out, inside the tick, so it lands on the

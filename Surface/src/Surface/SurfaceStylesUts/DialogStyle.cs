@@ -32,22 +32,20 @@ namespace Surface.SurfaceStylesUts
             Database database = mdiActiveDocument.Database;
             CivilDocument activeDocument = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument;
 
-            System.Collections.Generic.List<Container> lstStyle = SurfaceStylesUts.ReadTinStyles(); ;
+            System.Collections.Generic.List<Container> lstStyle = SurfaceStylesUts.ReadTinStyles();
             System.Collections.Generic.List<Container> lstSurface = SurfaceStylesUts.ReadTinSurface();
             try
             {
                 foreach (Container item in lstStyle)
                 {
-                    Container container = item;
-                    this.comboBox1_Style.Items.Add(container.Name);
+                    this.comboBox1_Style.Items.Add(item.Name);
                 }
                 // With no styles this throws, so the catch below also skips filling the surface
                 // list.
                 this.comboBox1_Style.SelectedIndex = 0;
-                foreach (Container item2 in lstSurface)
+                foreach (Container item in lstSurface)
                 {
-                    Container container2 = item2;
-                    this.listBox1_Surface.Items.Add(container2.Name);
+                    this.listBox1_Surface.Items.Add(item.Name);
                 }
                 // Throws on an empty surface list; the exception is swallowed and the regen still
                 // runs.
