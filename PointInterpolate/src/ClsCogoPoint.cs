@@ -39,7 +39,7 @@ namespace PointInterpolate
 
             // DXF group code 0 filters the selection by entity type, so only COGO point entities
             // can be picked.
-            TypedValue[] filList = new TypedValue[1] { new TypedValue(0, "AECC_COGO_POINT") };
+            TypedValue[] filList = new TypedValue[1] { new TypedValue((int)DxfCode.Start, "AECC_COGO_POINT") };
 
             SelectionFilter filter = new SelectionFilter(filList);
             PromptSelectionOptions opts = new PromptSelectionOptions();
@@ -166,13 +166,13 @@ namespace PointInterpolate
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                var labelStyleCol = cDoc.Styles.PointStyles;
-                foreach (var item in labelStyleCol)
+                var pointStyleCol = cDoc.Styles.PointStyles;
+                foreach (var item in pointStyleCol)
                 {
-                    var labelStyle = tr.GetObject(item, OpenMode.ForRead) as PointStyle;
-                    if (labelStyle.Name == StyleName)
+                    var pointStyle = tr.GetObject(item, OpenMode.ForRead) as PointStyle;
+                    if (pointStyle.Name == StyleName)
                     {
-                        return labelStyle.ObjectId;
+                        return pointStyle.ObjectId;
                     }
                 }
                 tr.Commit();
@@ -192,11 +192,11 @@ namespace PointInterpolate
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                var labelStyleCol = cDoc.Styles.PointStyles;
-                foreach (var item in labelStyleCol)
+                var pointStyleCol = cDoc.Styles.PointStyles;
+                foreach (var item in pointStyleCol)
                 {
-                    var labelStyle = tr.GetObject(item, OpenMode.ForRead) as PointStyle;
-                    Styles.Add(labelStyle.Name);
+                    var pointStyle = tr.GetObject(item, OpenMode.ForRead) as PointStyle;
+                    Styles.Add(pointStyle.Name);
                 }
                 tr.Commit();
                 return Styles;
@@ -230,9 +230,9 @@ namespace PointInterpolate
                     // Each point gets its own transaction, so points created before a cancel stay
                     // committed.
                     ObjectId pId = icogoCol.Add(pt3d, "Interpol höjd", true);
-                    CogoPoint copP3d = pId.GetObject(OpenMode.ForWrite) as CogoPoint;
-                    copP3d.PointName = string.Format("{0}", i++);
-                    copP3d.RawDescription = "This is Survey Base Point";
+                    CogoPoint cogoP3d = pId.GetObject(OpenMode.ForWrite) as CogoPoint;
+                    cogoP3d.PointName = string.Format("{0}", i++);
+                    cogoP3d.RawDescription = "This is Survey Base Point";
                     tr.Commit();
                 }
             }
