@@ -181,9 +181,9 @@ namespace PointMeasurePolyline
             using (var tr = db.TransactionManager.StartTransaction())
             {
                 Autodesk.Civil.DatabaseServices.Styles.PointStyleCollection pointStyleCollection = civilDoc.Styles.PointStyles;
-                foreach (ObjectId pointId in pointStyleCollection)
+                foreach (ObjectId styleId in pointStyleCollection)
                 {
-                    var pointStyle = tr.GetObject(pointId, OpenMode.ForRead) as PointStyle;
+                    var pointStyle = tr.GetObject(styleId, OpenMode.ForRead) as PointStyle;
                     if (pointStyle.Name == StyleName)
                     {
                         return pointStyle.ObjectId;
@@ -204,20 +204,20 @@ namespace PointMeasurePolyline
             var ed = doc.Editor;
             var db = doc.Database;
             var civilDoc = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument;
-            var pointStyle = new List<string>();
+            var pointStyleNames = new List<string>();
 
             using (var tr = db.TransactionManager.StartTransaction())
             {
                 Autodesk.Civil.DatabaseServices.Styles.PointStyleCollection pointStyleCollection = civilDoc.Styles.PointStyles;
-                foreach (ObjectId pointId in pointStyleCollection)
+                foreach (ObjectId styleId in pointStyleCollection)
                 {
-                    var point = tr.GetObject(pointId, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.PointStyle;
-                    pointStyle.Add(point.Name);
+                    var pointStyle = tr.GetObject(styleId, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.PointStyle;
+                    pointStyleNames.Add(pointStyle.Name);
                 }
                 tr.Commit();
             }
 
-            return pointStyle;
+            return pointStyleNames;
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace PointMeasurePolyline
             var pointStyleColl = CogoPointStyle();
             // The new name comes from the highest point number in the collection. For example,
             // if the highest point is number 57, the new point is named 58.
-            Int32 lastCogoPointNumber = Convert.ToInt32(LastCogoPointNumber()) + 1;
+            Int32 nextCogoPointNumber = Convert.ToInt32(LastCogoPointNumber()) + 1;
 
             try
             {
@@ -245,10 +245,10 @@ namespace PointMeasurePolyline
                     var cogoPointCollection = CivilApplication.ActiveDocument.CogoPoints;
                     // The flag asks the collection to take the next free point number; the name
                     // set below is a separate property and does not have to match that number.
-                    ObjectId cogoPoint = cogoPointCollection.Add(pt, "Interpol höjd", true);
+                    ObjectId cogoPointId = cogoPointCollection.Add(pt, "Interpol höjd", true);
 
-                    var cPoint = tr.GetObject(cogoPoint, OpenMode.ForWrite) as CogoPoint;
-                    cPoint.PointName = String.Format("{0}", lastCogoPointNumber);
+                    var cPoint = tr.GetObject(cogoPointId, OpenMode.ForWrite) as CogoPoint;
+                    cPoint.PointName = String.Format("{0}", nextCogoPointNumber);
                     cPoint.RawDescription = "Interpol";
                     // The elevation is set explicitly to pt.Z.
                     cPoint.Elevation = pt.Z;
@@ -302,17 +302,17 @@ namespace PointMeasurePolyline
             var db = doc.Database;
             var labelStyleColl = CogoPointLabelStyle();
             var pointStyleColl = CogoPointStyle();
-            Int32 lastCogoPointNumber = Convert.ToInt32(LastCogoPointNumber()) + 1;
+            Int32 nextCogoPointNumber = Convert.ToInt32(LastCogoPointNumber()) + 1;
 
             try
             {
                 using (var tr = db.TransactionManager.StartTransaction())
                 {
                     var cogoPointCollection = CivilApplication.ActiveDocument.CogoPoints;
-                    ObjectId cogoPoint = cogoPointCollection.Add(pt, "Interpol höjd", true);
+                    ObjectId cogoPointId = cogoPointCollection.Add(pt, "Interpol höjd", true);
 
-                    var cPoint = tr.GetObject(cogoPoint, OpenMode.ForWrite) as CogoPoint;
-                    cPoint.PointName = String.Format("{0}", lastCogoPointNumber);
+                    var cPoint = tr.GetObject(cogoPointId, OpenMode.ForWrite) as CogoPoint;
+                    cPoint.PointName = String.Format("{0}", nextCogoPointNumber);
                     cPoint.RawDescription = "Interpol";
                     cPoint.Elevation = pt.Z;
                     cPoint.LeaderVisibility = LeaderVisibilityType.Always;

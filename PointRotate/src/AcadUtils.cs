@@ -46,7 +46,7 @@ namespace PointRotate
         {
             double result = double.NaN;
             string input = string.Empty;
-            bool blnNubmerRead = false;
+            bool blnNumberRead = false;
 
             // Repeats the prompt until the text parses as a number or the user cancels; when it
             // returns false, ignore the value in sta.
@@ -58,7 +58,7 @@ namespace PointRotate
 
                 if (double.TryParse(input, out result))
                 {
-                    blnNubmerRead = true;
+                    blnNumberRead = true;
                     break;
                 }
 
@@ -66,7 +66,7 @@ namespace PointRotate
             }
 
             sta = result;
-            return blnNubmerRead;
+            return blnNumberRead;
         }
 
         public static void WriteMessageToAcad(this string msg, Document doc = null)
